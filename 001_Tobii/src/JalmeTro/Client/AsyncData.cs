@@ -1,9 +1,10 @@
 using System;
-using Tobii.JalmeTro.Client.Interop;
 using Tobii.JalmeTro.Framework;
 
 namespace Tobii.JalmeTro.Client
 {
+	using Tobii.JalmeTro.Client.Interop;
+
 	/// <summary>
 	/// Represents data that is returned by asynchronous operations.
 	/// </summary>

@@ -1,11 +1,12 @@
 using System;
-using Tobii.JalmeTro.Client.Interop;
 using Tobii.JalmeTro.Common.Extensions;
 using Tobii.JalmeTro.Common.PropertyBag;
 using Tobii.JalmeTro.Framework;
 
 namespace Tobii.JalmeTro.Client
 {
+	using Tobii.JalmeTro.Client.Interop;
+
 	/// <summary>
 	/// Represents a behavior.
 	/// </summary>

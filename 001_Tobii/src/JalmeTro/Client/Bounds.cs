@@ -1,10 +1,11 @@
 using System;
-using Tobii.JalmeTro.Client.Interop;
 using Tobii.JalmeTro.Common.PropertyBag;
 using Tobii.JalmeTro.Framework;
 
 namespace Tobii.JalmeTro.Client
 {
+	using Tobii.JalmeTro.Client.Interop;
+
 	/// <summary>
 	/// Represents a bounds object.
 	/// </summary>

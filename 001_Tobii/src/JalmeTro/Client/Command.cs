@@ -1,12 +1,13 @@
 using System;
 using System.Threading.Tasks;
-using Tobii.JalmeTro.Client.Interop;
 using Tobii.JalmeTro.Common.Extensions;
 using Tobii.JalmeTro.Common.PropertyBag;
 using Tobii.JalmeTro.Framework;
 
 namespace Tobii.JalmeTro.Client
 {
+	using Tobii.JalmeTro.Client.Interop;
+
 	/// <summary>
 	/// Represents a command.
 	/// </summary>
