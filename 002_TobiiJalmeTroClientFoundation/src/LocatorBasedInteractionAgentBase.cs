@@ -233,7 +233,7 @@ namespace Tobii.JalmeTro.Client.Foundation
             // On reconnect the engine has no knowledge of earlier global interactors, so all of
             // them are pushed again before base handling runs.
             if (state == ConnectionState.Connected)
-                PushInteractors(_globalInteractors.Interactors, new[] { "GlobalInteractorWindowId" }, Bounds.Empty);
+                PushInteractors(_globalInteractors.Interactors, new[] { "GlobalInteractorWindowId" }, Tobii.JalmeTro.Foundation.Bounds.Empty);
 
             base.HandleConnectionStateChanged(state);
         }
@@ -257,7 +257,7 @@ namespace Tobii.JalmeTro.Client.Foundation
             IGlobalInteractor interactor = _globalInteractors.CreateInteractor(factory);
             // The interactor is pushed immediately so the engine learns about it without waiting
             // for a reconnect.
-            PushInteractors(new[] { interactor }, new[] { "GlobalInteractorWindowId" }, Bounds.Empty);
+            PushInteractors(new[] { interactor }, new[] { "GlobalInteractorWindowId" }, Tobii.JalmeTro.Foundation.Bounds.Empty);
 
             return interactor;
         }
@@ -268,7 +268,7 @@ namespace Tobii.JalmeTro.Client.Foundation
             // this interactor. The local entry is removed only after that push.
             interactor.SetDeleted(true);
 
-            PushInteractors(new[] { interactor }, new[] { "GlobalInteractorWindowId" }, Bounds.Empty);
+            PushInteractors(new[] { interactor }, new[] { "GlobalInteractorWindowId" }, Tobii.JalmeTro.Foundation.Bounds.Empty);
 
             _globalInteractors.DeleteInteractor(interactor);
         }

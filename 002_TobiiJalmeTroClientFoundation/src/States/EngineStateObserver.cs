@@ -46,7 +46,7 @@ namespace Tobii.JalmeTro.Client.Foundation.States
         /// Registers for state changes. Should be called in derived classes constructor.
         /// </summary>
         /// <param name="observedStates">Collection of observed state strings.</param>
-        protected void RegisterForStates(IEnumerable<string> observedStates)
+        protected void RegisterForStates(params string[] observedStates)
         {
             _observedStates.Clear();
             // The observed list is replaced, not merged, so a second call drops the names from the

@@ -27,7 +27,7 @@ namespace Tobii.JalmeTro.Client.Foundation.Streaming
         protected override IBehavior CreateStreamingBehavior()
         {
             // The behavior type chosen here decides which engine stream feeds TryExtractData.
-            return Behavior.Create(BehaviorType.EyePositionData);
+            return Tobii.JalmeTro.Foundation.Behavior.Create(BehaviorType.EyePositionData);
         }
 
         /// <inheritdoc />

@@ -18,7 +18,7 @@ namespace Tobii.JalmeTro.Client.Foundation.Streaming
         /// <inheritdoc />
         protected override IBehavior CreateStreamingBehavior()
         {
-            return Behavior.Create(BehaviorType.GazeDataDiagnostics);
+            return Tobii.JalmeTro.Foundation.Behavior.Create(BehaviorType.GazeDataDiagnostics);
         }
 
         /// <inheritdoc />

@@ -165,12 +165,17 @@ namespace Tobii.JalmeTro.Client
         }
 
         /// <summary>
-        /// Copies bounds before interactors; it throws if the source is not an ISnapshot.
+        /// Copies bounds and window ids before interactors; it throws if the source is not an ISnapshot.
         /// </summary>
         protected override void CopyContentFromManually(IInteractionObject sourceObject)
         {
             var snapshot = (ISnapshot)sourceObject;
             CopyBounds(snapshot);
+            foreach (string windowId in snapshot.WindowIds)
+            {
+                AddWindowId(windowId);
+            }
+
             CopyInteractors(snapshot);
         }
 

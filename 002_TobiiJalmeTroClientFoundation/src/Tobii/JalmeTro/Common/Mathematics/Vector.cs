@@ -1,0 +1,28 @@
+namespace Tobii.JalmeTro.Common.Mathematics
+{
+    public struct Vector2
+    {
+        public double X;
+        public double Y;
+
+        public Vector2(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    public struct Vector3
+    {
+        public double X;
+        public double Y;
+        public double Z;
+
+        public Vector3(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+    }
+}
