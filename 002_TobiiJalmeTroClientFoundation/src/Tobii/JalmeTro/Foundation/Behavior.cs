@@ -53,4 +53,30 @@ namespace Tobii.JalmeTro.Foundation
             return behavior;
         }
     }
+
+    public static class ActivatableBehavior
+    {
+        /// <summary>
+        /// An activatable behavior, with an empty bag under "Data" for the element's settings.
+        /// </summary>
+        public static Behavior Create(bool isTentativeFocusEnabled, bool isSmallItemDetectionEnabled)
+        {
+            Behavior behavior = Behavior.Create(BehaviorType.Activatable);
+            behavior.SetPropertyValue("EnableTentativeFocus", isTentativeFocusEnabled);
+            behavior.SetPropertyValue("EnableSmallItemDetection", isSmallItemDetectionEnabled);
+            behavior.SetPropertyValue("Data", new MutablePropertyBag());
+            return behavior;
+        }
+    }
+
+    public static class GazeAwareBehavior
+    {
+        public static Behavior Create(GazeAwareMode mode, double delayTime)
+        {
+            Behavior behavior = Behavior.Create(BehaviorType.GazeAware);
+            behavior.SetPropertyValue("GazeAwareMode", mode);
+            behavior.SetPropertyValue("DelayTime", delayTime);
+            return behavior;
+        }
+    }
 }

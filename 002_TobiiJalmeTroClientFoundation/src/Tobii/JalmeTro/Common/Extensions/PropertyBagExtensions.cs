@@ -13,5 +13,13 @@ namespace Tobii.JalmeTro.Common.Extensions
         {
             return PropertyBagExtraction.GetValue<T>(propertyBag, name);
         }
+
+        /// <summary>
+        /// Sets the value of a property of a bag that can be changed.
+        /// </summary>
+        public static void SetValue(this IPropertyBag propertyBag, string name, object value)
+        {
+            ((IMutablePropertyBag)propertyBag).SetPropertyValue(name, value);
+        }
     }
 }
