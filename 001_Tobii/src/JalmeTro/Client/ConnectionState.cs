@@ -10,8 +10,9 @@ namespace Tobii.JalmeTro.Client
 		Disconnected = 1,
 		Connecting,
 		Connected,
-		ServerVersionTooLow,
-		ServerVersionTooHigh
+		ConnectionFailed,
+		TooOldServerVersion,
+		TooNewServerVersion
 	}
 
 	public class ConnectionStateChangedEventArgs : EventArgs

@@ -23,7 +23,18 @@ namespace Tobii.JalmeTro.Common
 			}
 
 			IsDisposed = true;
-			DisposeManagedResources();
+			Dispose(true);
+		}
+
+		/// <summary>
+		/// Releases the resources of the object; managed ones only when disposing.
+		/// </summary>
+		protected virtual void Dispose(bool isDisposingManagedResources)
+		{
+			if (isDisposingManagedResources)
+			{
+				DisposeManagedResources();
+			}
 		}
 
 		/// <summary>

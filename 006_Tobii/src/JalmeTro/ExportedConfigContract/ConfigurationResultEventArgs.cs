@@ -51,6 +51,14 @@ namespace Tobii.JalmeTro.ExportedConfigContract
         /// An unspecified error occurred.
         /// </summary>
         UnspecifiedError,
+
+        Canceled,
+
+        Completed,
+
+        UnhandledException,
+
+        TestEyeTrackingFailed,
     }
 
     /// <summary>

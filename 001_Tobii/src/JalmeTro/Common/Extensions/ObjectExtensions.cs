@@ -46,6 +46,11 @@ namespace Tobii.JalmeTro.Common.Extensions
 			Log(source, "Error", message);
 		}
 
+		public static void LogError(this object source, string message, Exception exception)
+		{
+			Log(source, "Error", message + " " + exception);
+		}
+
 		private static void Log(object source, string level, string message)
 		{
 			Trace.WriteLine(string.Format("{0} [{1}] {2}", level, source.GetType().Name, message));
