@@ -25,7 +25,7 @@ namespace Frontend.Services
         private Window _mainWindow;
         private Host _jalmeTroHost;
         private IBurnContext _burnContext;
-        private Tobii.JalmeTro.Model.IContext _jalmeTroContext;
+        private Tobii.JalmeTro.Client.IContext _jalmeTroContext;
         private ConnectionState _connectionState;
         private readonly AutoResetEvent _contextEvent;
         private ILogger _logger;
