@@ -114,7 +114,7 @@ namespace Burn
 
         public void Plan(LaunchAction action)
         {
-            Log.Add("Plan " + action);
+            ((IBootstrapperEngine)this).Log(LogLevel.Standard, "Plan " + action);
             Task.Run(() =>
             {
                 Application.OnPlanBegin(Packages.Count);

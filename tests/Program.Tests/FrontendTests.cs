@@ -42,22 +42,26 @@ namespace Program.Tests
 		private ShellViewModel _shell;
 
 		/// <summary>
-		/// Starts the bootstrapper application on the engine stand-in as Burn does, and wires the
-		/// wizard as its Run does, without the window.
+		/// Starts the bootstrapper application on the engine stand-in as Burn does (see
+		/// CreateApplication), and wires the wizard as its Run does, without the window.
 		/// </summary>
-		private FrontendApplication Start(BurnEngine engine, LaunchAction action)
+		private void Start(BurnEngine engine, LaunchAction action)
 		{
-			Command command = BurnEngine.CommandFor(action);
-			var application = (FrontendApplication)new BootstrapperApplicationFactory().Create(engine, ref command);
-			engine.Application = application;
-			engine.WriteApplicationData(application.GetType().Assembly);
-
+			FrontendApplication application = CreateApplication(engine, action);
 			var events = new EventAggregator();
 			var burnOrchestrator = new BurnOrchestrator(application, events, new BurnLogger(application.Engine));
 			_shell = new ShellViewModel(events, _app, new ViewModelProvider(events, _app, burnOrchestrator), burnOrchestrator);
 			((IActivate)_shell).Activate();
 			events.PublishOnUIThread(new SetStateMessage("START"));
 			burnOrchestrator.StartDetection();
+		}
+
+		private static FrontendApplication CreateApplication(BurnEngine engine, LaunchAction action)
+		{
+			Command command = BurnEngine.CommandFor(action);
+			var application = (FrontendApplication)new BootstrapperApplicationFactory().Create(engine, ref command);
+			engine.Application = application;
+			engine.WriteApplicationData(application.GetType().Assembly);
 			return application;
 		}
 
@@ -88,7 +92,7 @@ namespace Program.Tests
 			license.NextButton();
 
 			var success = WaitForPage<SuccessPageViewModel>();
-			Assert.Contains("Plan Install", engine.Log);
+			Assert.Contains("Standard: Plan Install", engine.Log);
 			Assert.Equal(LanguageResources.Success_Button_Continue, success.EndInstallationAction);
 			success.EndInstallationButton();
 			Assert.Equal("StartConfigurationFlow", _app.Calls[1]);
@@ -144,7 +148,7 @@ namespace Program.Tests
 
 			WaitForPage<ConfirmUninstallViewModel>().NextButton();
 			var success = WaitForPage<SuccessPageViewModel>();
-			Assert.Contains("Plan Uninstall", engine.Log);
+			Assert.Contains("Standard: Plan Uninstall", engine.Log);
 			Assert.Equal(LanguageResources.Success_PrimaryHeading_Uninstallation, success.SuccessCaption);
 			success.EndInstallationButton();
 			Assert.Equal("Quit", _app.Calls[1]);
@@ -161,8 +165,7 @@ namespace Program.Tests
 			{
 				new BundlePackage { Package = "Core" }, new BundlePackage { Package = "Drivers" }, new BundlePackage { Package = "Extra", State = PackageState.Cached }
 			});
-			FrontendApplication application = Start(engine, LaunchAction.Install);
-			WaitForPage<StartPageViewModel>();
+			FrontendApplication application = CreateApplication(engine, LaunchAction.Install);
 
 			DetectionResult result = new BurnDetector(application).Detect(manifest);
 			Assert.Equal(0, result.Status);
