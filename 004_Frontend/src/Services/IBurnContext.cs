@@ -29,49 +29,4 @@ namespace Frontend.Services
 
         event EventHandler<ApplyCompleteEventArgs> ApplyComplete;
     }
-
-    /// <summary>
-    /// What the wizard asks of the program around it.
-    /// </summary>
-    public interface IAppOrchestrator
-    {
-        void InitializeMainWindow();
-
-        void OpenEulaLink();
-
-        void OpenSupportLink();
-
-        void Quit();
-
-        void StartConfigurationFlow();
-    }
-
-    /// <summary>
-    /// What the wizard asks of Burn.
-    /// </summary>
-    public interface IBurnOrchestrator
-    {
-        Frontend.Domain.InstallerGuideActions CurrentInstallerGuideAction { get; set; }
-
-        /// <summary>Whether an older bundle is installed, which this one updates.</summary>
-        bool IsUpdate { get; }
-
-        /// <summary>Detects what is installed, on a thread of its own.</summary>
-        void StartDetection();
-    }
-
-    /// <summary>
-    /// Creates the view model of a page.
-    /// </summary>
-    public interface IViewModelProvider
-    {
-        object GetView(Type viewModelType);
-    }
-
-    /// <summary>
-    /// The view model of the wizard's window.
-    /// </summary>
-    public interface IShell
-    {
-    }
 }
