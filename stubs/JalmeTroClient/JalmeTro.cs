@@ -107,15 +107,28 @@ namespace Tobii.JalmeTro.Client.Interop
 		private static ResultCode CopyHandles(IEnumerable<IntPtr> source, IntPtr pBuffer, ref int count)
 		{
 			IntPtr[] handles = source.ToArray();
-			if (pBuffer == IntPtr.Zero || count < handles.Length)
+			return CopyBuffer(handles.Length, pBuffer, ref count, () => Marshal.Copy(handles, 0, pBuffer, handles.Length));
+		}
+
+		/// <summary>
+		/// A buffer read as the native client does it: with a zero pointer only the count it needs is
+		/// told; a buffer too small is refused with that count; otherwise the data is copied.
+		/// </summary>
+		private static ResultCode CopyBuffer(int length, IntPtr pBuffer, ref int count, Action copy)
+		{
+			bool fits = count >= length;
+			count = length;
+			if (pBuffer == IntPtr.Zero)
 			{
-				bool onlyAsked = pBuffer == IntPtr.Zero;
-				count = handles.Length;
-				return onlyAsked ? ResultCode.Ok : ResultCode.InvalidBufferSize;
+				return ResultCode.Ok;
 			}
 
-			Marshal.Copy(handles, 0, pBuffer, handles.Length);
-			count = handles.Length;
+			if (!fits)
+			{
+				return ResultCode.InvalidBufferSize;
+			}
+
+			copy();
 			return ResultCode.Ok;
 		}
 
@@ -248,16 +261,9 @@ namespace Tobii.JalmeTro.Client.Interop
 		{
 			byte[] value;
 			ResultCode result = GetValue(handle, PropertyValueType.Blob, out value);
-			if (result != ResultCode.Ok || pBuffer == IntPtr.Zero || count < value.Length)
-			{
-				bool onlyAsked = result == ResultCode.Ok && pBuffer == IntPtr.Zero;
-				count = value == null ? 0 : value.Length;
-				return result != ResultCode.Ok || onlyAsked ? result : ResultCode.InvalidBufferSize;
-			}
-
-			Marshal.Copy(value, 0, pBuffer, value.Length);
-			count = value.Length;
-			return ResultCode.Ok;
+			return result != ResultCode.Ok
+				? result
+				: CopyBuffer(value.Length, pBuffer, ref count, () => Marshal.Copy(value, 0, pBuffer, value.Length));
 		}
 
 		public static ResultCode GetPropertyValueAsObject(HandleWrapper handle, out IntPtr hValue)
@@ -629,12 +635,14 @@ namespace Tobii.JalmeTro.Client.Interop
 
 		public static ResultCode GetRectangularBoundsData(HandleWrapper handle, out double x, out double y, out double width, out double height)
 		{
-			double[] rectangle = GetRectangle(Object(handle)) ?? new double[4];
+			double[] rectangle = GetRectangle(Object(handle));
+			bool isRectangular = rectangle != null;
+			rectangle = rectangle ?? new double[4];
 			x = rectangle[0];
 			y = rectangle[1];
 			width = rectangle[2];
 			height = rectangle[3];
-			return Object(handle).BoundsType == BoundsType.Rectangular ? ResultCode.Ok : ResultCode.InvalidOperation;
+			return isRectangular ? ResultCode.Ok : ResultCode.InvalidOperation;
 		}
 
 		public static ResultCode SetRectangularBoundsData(HandleWrapper handle, double x, double y, double width, double height)
