@@ -1,13 +1,15 @@
 namespace Tobii.JalmeTro.Client.Foundation.Wpf
 {
     using System;
+    using System.Reflection;
     using System.Windows;
     using Common.Extensions;
 
     /// <summary>
     /// The gaze behaviors of WPF elements, as attached events and properties. An element with a
     /// handler of <see cref="ActivateEvent"/> is activatable: it becomes an interactor that the user
-    /// activates by looking at it and pressing the activation key.
+    /// activates by looking at it and pressing the activation key. Compiled XAML attaches the
+    /// handlers with AddHandler, so an element that holds them is announced when it loads as well.
     /// </summary>
     public static class GazeBehavior
     {
@@ -28,6 +30,17 @@ namespace Tobii.JalmeTro.Client.Foundation.Wpf
         /// </summary>
         private static readonly DependencyProperty ActivateHandlerCountProperty = DependencyProperty.RegisterAttached(
             "ActivateHandlerCount", typeof(int), typeof(GazeBehavior), new PropertyMetadata(0));
+
+        /// <summary>
+        /// UIElement's store of its routed event handlers, which isn't public.
+        /// </summary>
+        private static readonly PropertyInfo EventHandlersStoreProperty =
+            typeof(UIElement).GetProperty("EventHandlersStore", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static GazeBehavior()
+        {
+            EventManager.RegisterClassHandler(typeof(FrameworkElement), FrameworkElement.LoadedEvent, new RoutedEventHandler(OnElementLoaded));
+        }
 
         public static event EventHandler<UIElementEventArgs> ActivatableAdded;
 
@@ -79,6 +92,27 @@ namespace Tobii.JalmeTro.Client.Foundation.Wpf
         public static void SetPannable(DependencyObject element, PannableParams? value)
         {
             element.SetValue(PannableProperty, value);
+        }
+
+        /// <summary>
+        /// Announces a loaded element that holds Activate handlers, however they were attached. The
+        /// repository registers an element once, and again after it was unloaded.
+        /// </summary>
+        private static void OnElementLoaded(object sender, RoutedEventArgs e)
+        {
+            var element = (UIElement)sender;
+            object store = EventHandlersStoreProperty.GetValue(element, null);
+            if (store == null)
+            {
+                return;
+            }
+
+            var handlers = (RoutedEventHandlerInfo[])store.GetType().GetMethod("GetRoutedEventHandlers")
+                .Invoke(store, new object[] { ActivateEvent });
+            if (handlers != null && handlers.Length > 0)
+            {
+                Raise(ActivatableAdded, element, frameworkElement => new UIElementEventArgs(frameworkElement));
+            }
         }
 
         /// <summary>
