@@ -1,13 +1,17 @@
 // Stand-in for the eye-tracking engine that the native client talks to (a service with an eye tracker
 // behind it), which can't be had here. It keeps what the clients give it: connections, states,
-// state observers, committed interactors and executed commands. JalmeTroEngine is its device side:
-// the engine's own input (state values, gaze and eye samples, queries), as the tests and the example
-// give it. The engine calls the clients back on a thread of its own, one message after another, and
-// completes asynchronous operations on the thread pool.
+// state observers, committed interactors and executed commands. It computes nothing of its own:
+// connections always succeed, and operations complete with Ok. JalmeTroEngine is its device side:
+// the engine's own input (state values, gaze and eye samples, queries), as the tests give it or as
+// it plays from a file (Play; when the environment variable JALMETRO_ENGINE_INPUT names a file, that
+// file is played when the first context is created). The engine calls the clients back on a thread
+// of its own, one message after another, and completes asynchronous operations on the thread pool.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -34,6 +38,7 @@ namespace Tobii.JalmeTro.Client.Interop
 		internal static readonly List<NativeObject> ExecutedCommands = new List<NativeObject>();
 		private static readonly BlockingCollection<Action> Messages = new BlockingCollection<Action>();
 		private static LogHandler _logHandler;
+		private static bool _hasHadContext;
 
 		static JalmeTro()
 		{
@@ -104,9 +109,18 @@ namespace Tobii.JalmeTro.Client.Interop
 		{
 			var context = new NativeContext();
 			context.Handle = hContext = Register(context);
+			bool isFirst;
 			lock (Sync)
 			{
+				isFirst = !_hasHadContext;
+				_hasHadContext = true;
 				Contexts.Add(context);
+			}
+
+			string input = System.Environment.GetEnvironmentVariable("JALMETRO_ENGINE_INPUT");
+			if (isFirst && !string.IsNullOrEmpty(input))
+			{
+				JalmeTroEngine.Play(input);
 			}
 
 			return ResultCode.Ok;
@@ -543,6 +557,105 @@ namespace Tobii.JalmeTro.Client.Interop
 					}).ToList();
 				}
 			}
+		}
+
+		/// <summary>
+		/// Plays engine input from a file, one line each: "state PATH VALUE" (a whole number or a
+		/// word; a bag's members one line each, under the bag's path), "gaze X Y TIMESTAMP" or "eyes
+		/// LEFT_X LEFT_Y LEFT_Z RIGHT_X RIGHT_Y RIGHT_Z TIMESTAMP", in millimetres, and then, if given,
+		/// the six positions normalized to the track box. Empty lines and lines starting with '#' are
+		/// skipped. The states before the first sample are set at once; the rest follows in
+		/// order on a thread of its own, a line each 50 ms, and each sample waits until a stored
+		/// interactor has its behavior.
+		/// </summary>
+		/// <returns>The thread that plays the lines after the first sample.</returns>
+		public static Thread Play(string path)
+		{
+			List<string[]> input = File.ReadAllLines(path)
+				.Where(line => line.Trim().Length > 0 && !line.StartsWith("#", StringComparison.Ordinal))
+				.Select(line => line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+				.ToList();
+			int firstSample = input.FindIndex(line => line[0] != "state");
+			if (firstSample < 0)
+			{
+				firstSample = input.Count;
+			}
+
+			foreach (string[] line in input.Take(firstSample))
+			{
+				HandToDevice(line);
+			}
+
+			var player = new Thread(() =>
+			{
+				foreach (string[] line in input.Skip(firstSample))
+				{
+					// A device gives its input over time.
+					Thread.Sleep(50);
+					HandToDevice(line);
+				}
+			});
+			player.IsBackground = true;
+			player.Name = "JalmeTro engine input";
+			player.Start();
+			return player;
+		}
+
+		private static void HandToDevice(string[] line)
+		{
+			double[] numbers = line.Skip(1).Select(Number).ToArray();
+			switch (line[0])
+			{
+				case "state":
+					int value;
+					SetState(line[1], int.TryParse(line[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? (object)value : line[2]);
+					break;
+				case "gaze":
+					SendSample(BehaviorType.GazePointData, numbers[2], new Dictionary<string, object> { { "X", numbers[0] }, { "Y", numbers[1] } });
+					break;
+				case "eyes":
+					var eyes = new Dictionary<string, object>
+					{
+						{ "LeftEyePosition", Position(numbers, 0) },
+						{ "RightEyePosition", Position(numbers, 3) },
+						{ "HasLeftEyePosition", true },
+						{ "HasRightEyePosition", true }
+					};
+					if (numbers.Length >= 13)
+					{
+						eyes.Add("LeftEyePositionNormalized", Position(numbers, 7));
+						eyes.Add("RightEyePositionNormalized", Position(numbers, 10));
+					}
+
+					SendSample(BehaviorType.EyePositionData, numbers[6], eyes);
+					break;
+				default:
+					throw new InvalidDataException("Unknown engine input: " + string.Join(" ", line));
+			}
+		}
+
+		/// <summary>
+		/// Samples go to the interactors that the engine holds: waits until one has the behavior.
+		/// </summary>
+		private static void SendSample(BehaviorType behaviorType, double timestamp, IDictionary<string, object> data)
+		{
+			while (!Interactors.Any(interactor => interactor.Behaviors.ContainsKey(behaviorType)))
+			{
+				Thread.Sleep(10);
+			}
+
+			SendEvent(behaviorType, timestamp, data);
+		}
+
+		private static double Number(string text)
+		{
+			double number;
+			return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : double.NaN;
+		}
+
+		private static Dictionary<string, object> Position(double[] numbers, int first)
+		{
+			return new Dictionary<string, object> { { "X", numbers[first] }, { "Y", numbers[first + 1] }, { "Z", numbers[first + 2] } };
 		}
 
 		private static List<NativeObject> Stored()

@@ -1,8 +1,9 @@
 // Stand-in for the native client library (and, in JalmeTro.Engine.cs, the eye-tracking engine behind
 // it), which can't be had here. Compiled into Tobii.JalmeTro.Client by its project file. It keeps real
 // objects behind the handles it gives out; objects live as long as the process, and no reference
-// counts are kept. Nothing it answers is canned: every value comes from a client or from the device
-// side (JalmeTroEngine).
+// counts are kept. The values it answers come from a client or from the device side (JalmeTroEngine);
+// what it doesn't compute is said in JalmeTro.Engine.cs: connections always succeed, and operations
+// complete with Ok.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Tobii.JalmeTro.Client.Foundation;
+using Tobii.JalmeTro.Client.Foundation.States;
 using Tobii.JalmeTro.Client.Foundation.Streaming;
 using Tobii.JalmeTro.Client.Interop;
 using Tobii.JalmeTro.Common.Mathematics;
@@ -58,6 +59,36 @@ namespace Program.Tests
 				agent.UninitializeStreamingGazeData();
 				agent.UninitializeStreamingEyePosData();
 				Connected.WaitUntil(() => !HasInteractorWith(BehaviorType.GazePointData) && !HasInteractorWith(BehaviorType.EyePositionData));
+			}
+		}
+
+		[Fact]
+		public void The_engine_plays_the_test_programs_input_its_states_at_once_then_gaze_and_eyes_to_its_agent()
+		{
+			var agent = new TestTrackingAgent();
+			using (var context = Connected.CreateContext())
+			{
+				Thread player = JalmeTroEngine.Play(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "EngineInput.txt"));
+				Assert.Equal(1920, context.GetStateAsync("eyeTracking.screenBounds").Result.GetStateValueOrDefault<int>("Width"));
+				Assert.Equal(EyeTrackingDeviceStatus.Tracking, new EyeTrackingDeviceStateObserver(context).EyeTrackingDeviceStatus);
+
+				var gaze = new BlockingCollection<ITimestampedVector2>();
+				var eyes = new BlockingCollection<TimestampedEyePosition>();
+				agent.GazeDataEvent += (sender, e) => gaze.Add(e.Data);
+				agent.EyePosEvent += (sender, e) => eyes.Add(e.Data);
+				using (new InteractionAgentHost(context, agent, Process.GetCurrentProcess().Id.ToString(CultureInfo.InvariantCulture)))
+				{
+					agent.InitializeLightlyFilteredStreamingData();
+					agent.InitializeEyePosStreamingData();
+					Assert.True(player.Join(5000));
+					Assert.True(gaze.TryTake(out ITimestampedVector2 gazePoint, 5000));
+					Assert.Equal(960, gazePoint.Vector2.X);
+					Assert.True(eyes.TryTake(out TimestampedEyePosition eyePosition, 5000));
+
+					var calculator = new EyesPositioningParametersCalculator();
+					calculator.ReceiveGazeData(eyePosition.Data);
+					Assert.Equal(0.45, calculator.LeftEyePosition.Value.X, 6);
+				}
 			}
 		}
 

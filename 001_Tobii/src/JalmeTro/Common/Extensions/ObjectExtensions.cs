@@ -51,9 +51,14 @@ namespace Tobii.JalmeTro.Common.Extensions
 			Log(source, "Error", message + " " + exception);
 		}
 
+		/// <summary>
+		/// Names the source's type, or the source itself when it is a type (static code logs with
+		/// typeof).
+		/// </summary>
 		private static void Log(object source, string level, string message)
 		{
-			Trace.WriteLine(string.Format("{0} [{1}] {2}", level, source.GetType().Name, message));
+			Type sourceType = source as Type ?? source.GetType();
+			Trace.WriteLine(string.Format("{0} [{1}] {2}", level, sourceType.Name, message));
 		}
 	}
 }
