@@ -18,12 +18,12 @@ namespace Frontend
     /// </summary>
     public class FrontendApplication : BootstrapperApplication, IBurnContext
     {
-        private int _exitCode;
-
         public FrontendApplication()
         {
-            ApplyComplete += (sender, e) => _exitCode = e.Status;
+            ApplyComplete += (sender, e) => ExitCode = e.Status;
         }
+
+        public int ExitCode { get; set; }
 
         /// <summary>
         /// Set by the bundle's numeric variable SkipConfigurationFlow.
@@ -35,7 +35,7 @@ namespace Frontend
 
         /// <summary>
         /// Shows the wizard on this thread and runs its dispatcher until its window closes; then
-        /// Burn quits with the status of the apply.
+        /// Burn quits with the status of the apply, or of the step that failed.
         /// </summary>
         protected override void Run()
         {
@@ -55,7 +55,7 @@ namespace Frontend
             burnOrchestrator.StartDetection();
             application.Run();
 
-            Engine.Quit(_exitCode);
+            Engine.Quit(ExitCode);
         }
     }
 }

@@ -1,13 +1,13 @@
 // Stand-in for the Burn engine, the installer host program that loads the bootstrapper application,
 // which can't be had here. It answers Detect, Plan and Apply by calling the bootstrapper application
 // back in Burn's order, on a thread of its own, with the package states, progress and results it was
-// given; it keeps its variables and logs what it is told.
+// given; it keeps its numeric variables and logs what it is told. The bundle counts as installed when
+// all its packages are present.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -19,9 +19,8 @@ namespace Burn
     public sealed class BurnEngine : IBootstrapperEngine
     {
         private const int NotFound = unchecked((int)0x80070490);
-        private const int MoreData = unchecked((int)0x800700EA);
 
-        private readonly Dictionary<string, object> _variables = new Dictionary<string, object>();
+        private readonly Dictionary<string, long> _variables = new Dictionary<string, long>();
         private readonly ManualResetEventSlim _quit = new ManualResetEventSlim();
 
         /// <param name="packages">The bundle's packages and the states that detection finds them in.</param>
@@ -37,8 +36,11 @@ namespace Burn
 
         public IDictionary<string, PackageState> Packages { get; private set; }
 
-        /// <summary>Whether this bundle is installed.</summary>
-        public bool Installed { get; set; }
+        /// <summary>Whether this bundle is installed: all its packages are present.</summary>
+        public bool Installed
+        {
+            get { return Packages.Values.All(state => state == PackageState.Present); }
+        }
 
         /// <summary>An older bundle that this one upgrades, or null.</summary>
         public Version UpgradedBundleVersion { get; set; }
@@ -157,52 +159,32 @@ namespace Burn
 
         public int GetVariableNumeric(string wzVariable, out long pllValue)
         {
-            object value;
-            pllValue = _variables.TryGetValue(wzVariable, out value) ? (long)value : 0;
-            return value == null ? NotFound : 0;
+            return _variables.TryGetValue(wzVariable, out pllValue) ? 0 : NotFound;
         }
 
         public void SetVariableString(string wzVariable, IntPtr wzValue)
         {
-            _variables[wzVariable] = Marshal.PtrToStringUni(wzValue);
+            throw new NotSupportedException();
         }
 
-        /// <summary>
-        /// Copies the string with its terminating null into the caller's buffer, or tells the size
-        /// it needs.
-        /// </summary>
         public int GetVariableString(string wzVariable, IntPtr wzValue, ref int pcchValue)
         {
-            object value;
-            if (!_variables.TryGetValue(wzVariable, out value))
-            {
-                return NotFound;
-            }
-
-            char[] text = (value + "\0").ToCharArray();
-            if (pcchValue < text.Length)
-            {
-                pcchValue = text.Length;
-                return MoreData;
-            }
-
-            Marshal.Copy(text, 0, wzValue, text.Length);
-            return 0;
+            throw new NotSupportedException();
         }
 
         public void SetVariableVersion(string wzVariable, long qwValue)
         {
-            _variables[wzVariable] = qwValue;
+            throw new NotSupportedException();
         }
 
         public int GetVariableVersion(string wzVariable, out long pqwValue)
         {
-            return GetVariableNumeric(wzVariable, out pqwValue);
+            throw new NotSupportedException();
         }
 
         public void GetPackageCount(out int pcPackages)
         {
-            pcPackages = Packages.Count;
+            throw new NotSupportedException();
         }
 
         public int FormatString(string wzIn, StringBuilder wzOut, ref int pcchOut)

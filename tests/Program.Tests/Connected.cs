@@ -32,9 +32,9 @@ namespace Program.Tests
 			return context;
 		}
 
-		public static void WaitUntil(Func<bool> condition)
+		public static void WaitUntil(Func<bool> condition, int seconds = 5)
 		{
-			var deadline = DateTime.UtcNow.AddSeconds(5);
+			var deadline = DateTime.UtcNow.AddSeconds(seconds);
 			while (!condition())
 			{
 				Assert.True(DateTime.UtcNow < deadline, "timed out");

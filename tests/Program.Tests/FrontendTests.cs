@@ -45,7 +45,7 @@ namespace Program.Tests
 		/// Starts the bootstrapper application on the engine stand-in as Burn does (see
 		/// CreateApplication), and wires the wizard as its Run does, without the window.
 		/// </summary>
-		private void Start(BurnEngine engine, LaunchAction action)
+		private FrontendApplication Start(BurnEngine engine, LaunchAction action)
 		{
 			FrontendApplication application = CreateApplication(engine, action);
 			var events = new EventAggregator();
@@ -54,6 +54,7 @@ namespace Program.Tests
 			((IActivate)_shell).Activate();
 			events.PublishOnUIThread(new SetStateMessage("START"));
 			burnOrchestrator.StartDetection();
+			return application;
 		}
 
 		private static FrontendApplication CreateApplication(BurnEngine engine, LaunchAction action)
@@ -65,9 +66,9 @@ namespace Program.Tests
 			return application;
 		}
 
-		private T WaitForPage<T>() where T : class
+		private T WaitForPage<T>(int seconds = 5) where T : class
 		{
-			Connected.WaitUntil(() => _shell.ActiveItem is T);
+			Connected.WaitUntil(() => _shell.ActiveItem is T, seconds);
 			return (T)_shell.ActiveItem;
 		}
 
@@ -125,11 +126,13 @@ namespace Program.Tests
 			Assert.Equal(LanguageResources.Installing_PrimaryHeading_ProgressInstallation, page.InstallationPhaseName);
 		}
 
-		[Fact]
-		public void A_failed_apply_leads_to_the_error_page_with_its_text()
+		[Theory]
+		[InlineData(-2147023728, 0)]
+		[InlineData(0, -2147023728)]
+		public void A_failed_plan_or_apply_leads_to_the_error_page_and_Burn_quits_with_its_status(int planStatus, int applyStatus)
 		{
-			var engine = new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Absent } }) { ApplyStatus = -2147023728 };
-			Start(engine, LaunchAction.Install);
+			var engine = new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Absent } }) { PlanStatus = planStatus, ApplyStatus = applyStatus };
+			FrontendApplication application = Start(engine, LaunchAction.Install);
 			Connected.WaitUntil(() => WaitForPage<StartPageViewModel>().HeaderText != null);
 			((StartPageViewModel)_shell.ActiveItem).NextButton();
 			var license = WaitForPage<LicenseAgreementPageViewModel>();
@@ -138,12 +141,31 @@ namespace Program.Tests
 
 			var error = WaitForPage<ErrorPageViewModel>();
 			Assert.Equal(LanguageResources.Error_Body_InstallationFailed, error.ErrorText);
+			Assert.Equal(-2147023728, application.ExitCode);
+		}
+
+		[Fact]
+		public void A_detection_that_times_out_under_Burn_s_uninstall_command_shows_the_uninstall_error_and_fails()
+		{
+			var engine = new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Present } }) { DetectCompletes = false };
+			FrontendApplication application = Start(engine, LaunchAction.Uninstall);
+
+			var error = WaitForPage<ErrorPageViewModel>(15);
+			Assert.Equal(LanguageResources.Error_Body_UninstallationFailed, error.ErrorText);
+			Assert.Equal(-1, application.ExitCode);
+		}
+
+		[Fact]
+		public void A_bundle_whose_packages_are_all_present_is_already_installed()
+		{
+			Start(new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Present } }), LaunchAction.Install);
+			WaitForPage<AlreadyInstalledViewModel>();
 		}
 
 		[Fact]
 		public void Burn_s_uninstall_command_leads_through_the_confirmation_and_uninstalling_to_quit()
 		{
-			var engine = new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Present } }) { Installed = true };
+			var engine = new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Present } });
 			Start(engine, LaunchAction.Uninstall);
 
 			WaitForPage<ConfirmUninstallViewModel>().NextButton();
@@ -155,7 +177,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void BurnDetector_merges_the_detected_package_states_into_the_manifest_or_times_out()
+		public void BurnDetector_merges_the_detected_package_states_into_the_manifest()
 		{
 			var engine = new BurnEngine(new Dictionary<string, PackageState> { { "Core", PackageState.Present }, { "Drivers", PackageState.Absent } })
 			{
@@ -173,9 +195,6 @@ namespace Program.Tests
 			Assert.Equal(1, result.InstalledCount);
 			Assert.Equal(new Version(1, 2, 0, 0), result.InstalledVersion);
 			Assert.Equal(new[] { PackageState.Present, PackageState.Absent, PackageState.Cached }, new[] { manifest.Packages[0].State, manifest.Packages[1].State, manifest.Packages[2].State });
-
-			engine.DetectCompletes = false;
-			Assert.Equal(-1, new BurnDetector(application).Detect(manifest).Status);
 		}
 	}
 }

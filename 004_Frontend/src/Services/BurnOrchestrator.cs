@@ -46,17 +46,19 @@ namespace Frontend.Services
         private void Detect()
         {
             DetectionResult result = new BurnDetector(_context).Detect(BundleManifest.Load());
+            // The action of Burn's command comes first, so that a failed detection shows its text.
+            CurrentInstallerGuideAction = _context.Command.Action == LaunchAction.Uninstall ? InstallerGuideActions.Uninstall : InstallerGuideActions.Install;
             if (result.Status < 0)
             {
                 _logger.Write(Frontend.Diagnostics.LogLevel.Error, "Detection failed with status {0}.", result.Status);
+                _context.ExitCode = result.Status;
                 _events.PublishOnUIThread(new SetStateMessage("GENERIC ERROR"));
                 return;
             }
 
             StateTransition? transition = null;
-            if (_context.Command.Action == LaunchAction.Uninstall)
+            if (CurrentInstallerGuideAction == InstallerGuideActions.Uninstall)
             {
-                CurrentInstallerGuideAction = InstallerGuideActions.Uninstall;
                 transition = StateTransition.ConfirmUninstall;
             }
             else if (result.InstalledVersion != null)
@@ -65,10 +67,9 @@ namespace Frontend.Services
                 CurrentInstallerGuideAction = InstallerGuideActions.Update;
                 transition = StateTransition.Update;
             }
-            else
+            else if (result.Installed)
             {
-                CurrentInstallerGuideAction = InstallerGuideActions.Install;
-                transition = result.Installed ? StateTransition.AlreadyInstalled : (StateTransition?)null;
+                transition = StateTransition.AlreadyInstalled;
             }
 
             _logger.Write(Frontend.Diagnostics.LogLevel.Information, "Detected {0} of {1} packages installed; the action is {2}.",
@@ -89,6 +90,7 @@ namespace Frontend.Services
         {
             if (e.Status < 0)
             {
+                _context.ExitCode = e.Status;
                 _events.PublishOnUIThread(new BurnDoneMessage
                 {
                     Result = Result.Error, Status = e.Status, ErrorMessage = string.Format("Planning failed with error code {0}.", e.Status)

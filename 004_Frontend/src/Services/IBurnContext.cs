@@ -15,6 +15,9 @@ namespace Frontend.Services
         /// <summary>Whether the wizard ends after an install instead of starting the configuration flow.</summary>
         bool SkipConfigurationFlow { get; }
 
+        /// <summary>The status that Burn quits with: the apply's, or that of the step that failed.</summary>
+        int ExitCode { get; set; }
+
         event EventHandler<DetectBeginEventArgs> DetectBegin;
 
         event EventHandler<DetectRelatedBundleEventArgs> DetectRelatedBundle;
