@@ -149,6 +149,17 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void A_gaze_aware_behavior_outside_a_gaze_aware_event_gives_no_event_parameters()
+		{
+			using (var context = Connected.CreateContext())
+			{
+				Interactor interactor = context.CreateSnapshot().CreateInteractor("test/2", "_RootId", "test-window");
+				Behavior gazeAware = interactor.CreateBehavior(BehaviorType.GazeAware);
+				Assert.False(gazeAware.TryGetGazeAwareEventParams(out GazeAwareEventParams _));
+			}
+		}
+
+		[Fact]
 		public void InteropHelper_accepts_the_given_codes_and_refuses_the_others()
 		{
 			Assert.True(InteropHelper.Validate(ResultCode.Ok));

@@ -158,9 +158,9 @@ namespace Tobii.JalmeTro.Client
 		/// </returns>
 		public bool TryGetGazeAwareEventParams(out GazeAwareEventParams parameters)
 		{
-			// Only ParentMismatch is accepted here, unlike the other event getters, so
-			// InvalidParameter is reported by Validate.
-			return InteropHelper.Validate(JalmeTro.GetGazeAwareBehaviorEventParams(this, out parameters), ResultCode.ParentMismatch);
+			// ParentMismatch and InvalidParameter give false, covering a behavior of another kind
+			// as well as an event of another kind.
+			return InteropHelper.Validate(JalmeTro.GetGazeAwareBehaviorEventParams(this, out parameters), ResultCode.ParentMismatch, ResultCode.InvalidParameter);
 		}
 
 		/// <summary>

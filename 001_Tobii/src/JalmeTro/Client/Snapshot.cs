@@ -138,8 +138,17 @@ namespace Tobii.JalmeTro.Client
 
             context.KeepAlive(completionCallback);
             // InterruptedByInteractors is accepted as a non-failure result of the commit call.
-            InteropHelper.Validate(JalmeTro.CommitSnapshotAsync(this, completionCallback, IntPtr.Zero),
-                ResultCode.InterruptedByInteractors);
+            try
+            {
+                InteropHelper.Validate(JalmeTro.CommitSnapshotAsync(this, completionCallback, IntPtr.Zero),
+                    ResultCode.InterruptedByInteractors);
+            }
+            catch
+            {
+                // A refused commit never calls back, so the callback is released here.
+                context.DontKeepAlive(completionCallback);
+                throw;
+            }
 
         }
 
