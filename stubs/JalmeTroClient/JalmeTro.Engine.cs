@@ -465,12 +465,13 @@ namespace Tobii.JalmeTro.Client.Interop
 		/// <summary>
 		/// Sends a sample of the given behavior type as an event to each stored interactor that is
 		/// enabled and has that behavior (or only to the given interactor): a behavior with the
-		/// interactor's parameters, the timestamp as "Timestamp" and the values under "Data".
+		/// interactor's parameters, and under "Data" the values with the timestamp as "Timestamp".
 		/// </summary>
 		/// <returns>The number of interactors that the event was sent to.</returns>
 		public static int SendEvent(BehaviorType behaviorType, double timestamp, IDictionary<string, object> data, string interactorId = null)
 		{
 			var events = new List<Tuple<NativeContext, NativeObject>>();
+			var values = new Dictionary<string, object>(data) { [Names.Timestamp] = timestamp };
 			lock (JalmeTro.Sync)
 			{
 				foreach (NativeObject interactor in Stored().Where(i => i.IsEnabled != 0 && (interactorId == null || i.Id == interactorId)))
@@ -490,8 +491,7 @@ namespace Tobii.JalmeTro.Client.Interop
 						JalmeTro.CopyValue(parameter, JalmeTro.FindProperty(eventBehavior, parameter.Name, true));
 					}
 
-					JalmeTro.SetPlainValue(JalmeTro.FindProperty(eventBehavior, Names.Timestamp, true), timestamp);
-					JalmeTro.SetPlainValue(JalmeTro.FindProperty(eventBehavior, Names.Data, true), data);
+					JalmeTro.SetPlainValue(JalmeTro.FindProperty(eventBehavior, Names.Data, true), values);
 					interactionEvent.Children.Add(eventBehavior);
 					events.Add(Tuple.Create(interactor.Context, interactionEvent));
 				}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Tobii.JalmeTro.Client;
 using Tobii.JalmeTro.Client.Foundation;
@@ -107,7 +108,7 @@ namespace Program.Tests
 				var data = new Dictionary<string, object> { { "EventType", ActivatableEventType.Activated } };
 				Assert.Equal(1, JalmeTroEngine.SendEvent(BehaviorType.Activatable, 1, data, "test-repo/1"));
 				Assert.True(activations.TryTake(out IBehavior activation, 5000));
-				Assert.Equal((int)ActivatableEventType.Activated, activation.Data.Properties.Single().Value);
+				Assert.Equal((int)ActivatableEventType.Activated, activation.Data.Properties.Single(p => p.Name == "EventType").Value);
 			}
 		}
 
@@ -161,6 +162,7 @@ namespace Program.Tests
 				Assert.True(next.Result.Data.HasLeftEyePosition);
 				Assert.False(next.Result.Data.RightEyeTracked);
 				Assert.Equal(600, next.Result.Data.LeftEyePosition.Z);
+				Assert.Equal(3, next.Result.Timestamp);
 				Assert.True(double.IsNaN(next.Result.Data.LeftEyePositionNormalized.X));
 				Connected.WaitUntil(() => !JalmeTroEngine.Interactors.Any(i => i.Behaviors.ContainsKey(BehaviorType.EyePositionData)));
 
@@ -223,6 +225,26 @@ namespace Program.Tests
 				{
 					Assert.Equal("reset", context.GetStateAsync("keybindings." + key).Result.GetStateValueOrDefault<string>("reset"));
 				}
+			}
+		}
+
+		[Fact]
+		public void An_observer_made_before_the_connection_reads_its_initial_values_off_the_context_s_callback_thread()
+		{
+			JalmeTroEngine.SetState("eyeTracking.state", EyeTrackingDeviceStatus.DeviceNotConnected);
+			using (var context = new Context(false))
+			{
+				var device = new EyeTrackingDeviceStateObserver(context);
+				var readThreads = new BlockingCollection<int>();
+				var callbackThreads = new BlockingCollection<int>();
+				device.EyeTrackingDeviceStatusChanged += (sender, e) => readThreads.Add(Thread.CurrentThread.ManagedThreadId);
+				context.ConnectionStateChanged += (sender, e) => callbackThreads.Add(Thread.CurrentThread.ManagedThreadId);
+				context.EnableConnection();
+
+				Assert.True(readThreads.TryTake(out int readThread, 5000));
+				Assert.Equal(EyeTrackingDeviceStatus.DeviceNotConnected, device.EyeTrackingDeviceStatus);
+				Assert.True(callbackThreads.TryTake(out int callbackThread, 5000));
+				Assert.NotEqual(callbackThread, readThread);
 			}
 		}
 

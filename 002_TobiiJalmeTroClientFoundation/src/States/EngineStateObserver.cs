@@ -114,7 +114,9 @@ namespace Tobii.JalmeTro.Client.Foundation.States
             // Unsubscribes once connected, so later reconnects do not re-run initial reads through
             // this path.
             _context.ConnectionStateChanged -= OnConnected;
-            OnConnected();
+            // The initial reads block with .Result, which might deadlock on the context's callback
+            // thread, so they run on a spawned thread.
+            Task.Run(() => OnConnected());
         }
 
         private void OnConnected()

@@ -53,7 +53,7 @@ namespace Tobii.JalmeTro.Client.Foundation.Streaming
             bool hasLeftEyePosition = properties.GetValue<bool>("HasLeftEyePosition");
             bool hasRightEyePosition = properties.GetValue<bool>("HasRightEyePosition");
 
-            double timestampMs = behavior.GetValueLean<double>("Timestamp");
+            double timestampMs = properties.GetValueLean<double>("Timestamp");
             
             // The tracked flags default to the "has position" flags when the engine omits the
             // tracked properties.

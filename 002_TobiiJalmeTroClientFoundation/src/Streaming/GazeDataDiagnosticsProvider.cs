@@ -31,9 +31,8 @@ namespace Tobii.JalmeTro.Client.Foundation.Streaming
             var noise = properties.GetValue<double>("Noise");
             var quality = properties.GetValue<double>("Quality");
 
-            // The timestamp is read from the behavior, while the other values come from its data
-            // bag.
-            var timestampMs = behavior.GetValue<double>("Timestamp");
+            // The timestamp is read from the data bag, as the other values are.
+            var timestampMs = properties.GetValue<double>("Timestamp");
 
             data = new TimestampedGazeDataDiagnostics{InFixation = inFixation, InSaccade = inSaccade, Noise = noise, Quality = quality, Timestamp = timestampMs};
             return true;

@@ -41,9 +41,8 @@ namespace Tobii.JalmeTro.Client.Foundation.Streaming
             var properties = behavior.Data;
             double x = properties.GetValueLean<double>("X");
             double y = properties.GetValueLean<double>("Y");
-            // The timestamp comes from the behavior rather than from the data bag that holds X and
-            // Y.
-            double timestampMs = behavior.GetValueLean<double>("Timestamp");
+            // The timestamp comes from the data bag that holds X and Y.
+            double timestampMs = properties.GetValueLean<double>("Timestamp");
             data = new TimestampedVector2(new Vector2(x, y), timestampMs);
             return true;
         }
