@@ -100,6 +100,22 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void Accepting_the_license_installs_whatever_action_was_set_before()
+		{
+			var events = new EventAggregator();
+			var orchestrator = new InstallingOrchestrator { CurrentInstallerGuideAction = InstallerGuideActions.Repair };
+			_shell = new ShellViewModel(events, _app, new ViewModelProvider(events, _app, orchestrator), orchestrator);
+			((IActivate)_shell).Activate();
+			events.PublishOnUIThread(new SetStateMessage("LICENSE"));
+			var license = WaitForPage<LicenseAgreementPageViewModel>();
+			license.Agree = true;
+			license.NextButton();
+
+			WaitForPage<InstallingPageViewModel>();
+			Assert.Equal(InstallerGuideActions.Install, orchestrator.CurrentInstallerGuideAction);
+		}
+
+		[Fact]
 		public void The_installing_page_shows_the_progress_and_switches_its_header_after_planning()
 		{
 			var page = new InstallingPageViewModel(new EventAggregator(), new InstallingOrchestrator());

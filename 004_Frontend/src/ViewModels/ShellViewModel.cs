@@ -248,7 +248,7 @@ namespace Frontend.ViewModels
                     // page reads the right action in BeforeActivation.
                     _burnOrchestrator.CurrentInstallerGuideAction = Domain.InstallerGuideActions.Uninstall;
                     break;
-                case "INSTALL":
+                case "INSTALLING":
                     _burnOrchestrator.CurrentInstallerGuideAction = Domain.InstallerGuideActions.Install;
                     break;
                 case "CONFIG":
