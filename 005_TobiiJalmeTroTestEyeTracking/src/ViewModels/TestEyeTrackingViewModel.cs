@@ -344,11 +344,13 @@ namespace Tobii.JalmeTro.TestEyeTracking.ViewModels
         #region Inherited from PropertyChangedBase
 
         /// <summary>
-        /// Disposes the host and timer but does not unsubscribe agent or observer events; Stop is
-        /// what detaches those.
+        /// Detaches the observer's event and stops, which detaches the agent's events and streams,
+        /// then disposes the host and timer.
         /// </summary>
         protected override void Dispose(bool disposeManaged)
         {
+            _eyeTrackingDeviceStateObserver.EyeTrackingDeviceStatusChanged -= OnEyeTrackingDeviceStatusChanged;
+            Stop();
             if (_agentHost != null)
             {
                 _agentHost.Dispose();
@@ -432,13 +434,12 @@ namespace Tobii.JalmeTro.TestEyeTracking.ViewModels
                     _agent.InitializeLightlyFilteredStreamingData();
                     _agent.InitializeEyePosStreamingData();
 
+                    InitEyesPositioningParametersCalculator();
                     _agent.GazeDataEvent += OnGazePointData;
                     _agent.EyePosEvent += OnEyePosData;
                     // Subscribed here and detached in Stop, so timeouts only fire while tracking
                     // runs.
                     _timerSinceLastEyePosData.Elapsed += OnEyePosDataTimeout;
-
-                    InitEyesPositioningParametersCalculator();
                 }
             });
         }
@@ -583,8 +584,8 @@ namespace Tobii.JalmeTro.TestEyeTracking.ViewModels
 
         private void InitEyesPositioningParametersCalculator()
         {
-            // Runs on the dispatcher after StartTracking returns, so the first eye samples can
-            // reach the calculator before it is initialized.
+            // Queued on the dispatcher before the eye samples' handler is attached, so it runs
+            // before the first sample reaches the calculator.
             _invoker.BeginInvoke(() =>
             {
                 _eyesPositioningParametersCalculator.InitNormalized(FarEdgeInPercent, CloseEdgeInPercent, ValidTrackBoxXYPlaneInPercent);

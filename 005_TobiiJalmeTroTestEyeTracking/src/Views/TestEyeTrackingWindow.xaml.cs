@@ -110,6 +110,8 @@ namespace Tobii.JalmeTro.TestEyeTracking.Views
                 };
 
             Microsoft.Win32.SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
+            // The static event would keep a closed window alive and still close it on a lock.
+            Closed += (sender, args) => Microsoft.Win32.SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
         }
 
         void SystemEvents_SessionSwitch(object sender, Microsoft.Win32.SessionSwitchEventArgs e)
