@@ -238,9 +238,9 @@ namespace Tobii.JalmeTro.Client.Foundation.Wpf
             IList<FrameworkElement> interactorElements, IList<FrameworkElement> occluderElements)
         {
             var potentialOccluderElements = new List<FrameworkElement>();
-            // The last element is never examined itself, since no element follows it to be
-            // covered.
-            for (int i = 0; i < elements.Count - 1; ++i)
+            // The last element covers nothing, since no element follows it, but it may be an
+            // interactor itself.
+            for (int i = 0; i < elements.Count; ++i)
             {
                 FrameworkElement element = elements[i];
 
