@@ -15,7 +15,7 @@ namespace Tobii.JalmeTro.TestEyeTracking
         public CalibrationProfileItem(string fullName)
         {
             Name = NameAndCorrectiveLens.ParseName(fullName);
-            CorrectiveLens = NameAndCorrectiveLens.ParsCorrectiveLens(fullName);
+            CorrectiveLens = NameAndCorrectiveLens.ParseCorrectiveLens(fullName);
         }
 
         public string Name

@@ -123,10 +123,10 @@ namespace Program.Tests
 		public void A_full_profile_name_gives_the_name_and_the_corrective_lens()
 		{
 			Assert.Equal("Anna", NameAndCorrectiveLens.ParseName("Anna|Glasses"));
-			Assert.Equal(CorrectiveLens.Glasses, NameAndCorrectiveLens.ParsCorrectiveLens("Anna|Glasses"));
+			Assert.Equal(CorrectiveLens.Glasses, NameAndCorrectiveLens.ParseCorrectiveLens("Anna|Glasses"));
 			Assert.Equal("Bo", NameAndCorrectiveLens.ParseName("Bo"));
-			Assert.Equal(CorrectiveLens.None, NameAndCorrectiveLens.ParsCorrectiveLens("Bo"));
-			Assert.Equal(CorrectiveLens.None, NameAndCorrectiveLens.ParsCorrectiveLens("Bo|Monocle"));
+			Assert.Equal(CorrectiveLens.None, NameAndCorrectiveLens.ParseCorrectiveLens("Bo"));
+			Assert.Equal(CorrectiveLens.None, NameAndCorrectiveLens.ParseCorrectiveLens("Bo|Monocle"));
 		}
 
 		[Fact]

@@ -77,8 +77,8 @@ namespace Tobii.JalmeTro.TestEyeTracking.Views
                                            model.PropertyChanged -= ModelPropertyChanged;
                                            model.Completed -= TraceGazeWindow_Completed;
                                            model.GazeDataPoints.CollectionChanged -= GazePoints_CollectionChanged;
-                                           model.Deactivated -= ModelOnDeactived;
-                                           model.Activated -= ModelOnActived;
+                                           model.Deactivated -= ModelOnDeactivated;
+                                           model.Activated -= ModelOnActivated;
                                        }
                                        if (args.NewValue != null)
                                        {
@@ -86,8 +86,8 @@ namespace Tobii.JalmeTro.TestEyeTracking.Views
                                            model.PropertyChanged += ModelPropertyChanged;
                                            model.Completed += TraceGazeWindow_Completed;
                                            model.GazeDataPoints.CollectionChanged += GazePoints_CollectionChanged;
-                                           model.Deactivated += ModelOnDeactived;
-                                           model.Activated += ModelOnActived;
+                                           model.Deactivated += ModelOnDeactivated;
+                                           model.Activated += ModelOnActivated;
                                        }
                                    };
 
@@ -142,13 +142,13 @@ namespace Tobii.JalmeTro.TestEyeTracking.Views
             }
         }
 
-        private void ModelOnDeactived(object sender, EventArgs eventArgs)
+        private void ModelOnDeactivated(object sender, EventArgs eventArgs)
         {
             // The window ignores input while the model is deactivated.
             IsEnabled = false;
         }
 
-        private void ModelOnActived(object sender, EventArgs eventArgs)
+        private void ModelOnActivated(object sender, EventArgs eventArgs)
         {
             IsEnabled = true;
             // Focus is taken back so the preview key handlers receive Return and Space again.
@@ -301,7 +301,7 @@ namespace Tobii.JalmeTro.TestEyeTracking.Views
             }
         }
 
-        private void RecabrateAllButton_OnClick(object sender, RoutedEventArgs e)
+        private void RecalibrateAllButton_OnClick(object sender, RoutedEventArgs e)
         {
             var model = DataContext as TestEyeTrackingViewModel;
             if (model == null)

@@ -29,7 +29,7 @@ namespace Tobii.JalmeTro.Configuration.Common.CalibrationProfile
         /// <summary>
         /// The lens after the separator; None without one or for a lens of another name.
         /// </summary>
-        public static CorrectiveLens ParsCorrectiveLens(string fullName)
+        public static CorrectiveLens ParseCorrectiveLens(string fullName)
         {
             int separator = fullName.LastIndexOf(Separator);
             CorrectiveLens correctiveLens;
