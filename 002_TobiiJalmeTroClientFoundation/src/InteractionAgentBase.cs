@@ -86,11 +86,11 @@ namespace Tobii.JalmeTro.Client.Foundation
                 _isProcessingQuery = false;
                 if (_storedQuery != null)
                 {
-                    IQuery tmpQuery = _storedQuery;
+                    IQuery storedQuery = _storedQuery;
                     _storedQuery = null;
                     // Runs the waiting query. Monitor locks are reentrant, so this call can take
                     // the lock again and proceeds up to its first await.
-                    HandleQuery(tmpQuery);
+                    HandleQuery(storedQuery);
                 }
             }
         }

@@ -68,9 +68,8 @@ namespace Tobii.JalmeTro.Client.Foundation
 
             public void RemoveInteractor(string interactorId)
             {
-                IInteractor dummy;
                 // Removing an unknown id is a no-op.
-                _interactors.TryRemove(interactorId, out dummy);
+                _interactors.TryRemove(interactorId, out _);
             }
 
             public override bool TryFindInteractor(out IInteractor interactor, string interactorId)

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace Burn
@@ -47,7 +48,7 @@ namespace Burn
             engine.Application = application;
             engine.WriteApplicationData(application.GetType().Assembly);
             application.OnStartup();
-            engine.WaitForQuit(TimeSpan.FromMilliseconds(-1));
+            engine.WaitForQuit(Timeout.InfiniteTimeSpan);
             engine.Log.ForEach(Console.WriteLine);
             return engine.ExitCode.Value;
         }

@@ -134,8 +134,8 @@ namespace Tobii.JalmeTro.Client.Foundation.Streaming
                 _asyncDataHandlers.Add(handler);
 
             // The timer is armed only after the handler is registered, so a short timeout cannot
-            // fire before the request exists. A period of -1 makes it fire once.
-            timer.Change((long)timeout.TotalMilliseconds, -1);
+            // fire before the request exists. An infinite period makes it fire once.
+            timer.Change((long)timeout.TotalMilliseconds, Timeout.Infinite);
 
             // This creates the interactor if needed, since a pending request alone keeps streaming
             // on.

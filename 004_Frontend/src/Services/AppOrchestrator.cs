@@ -89,7 +89,7 @@ namespace Frontend.Services
             }
             string documentName = string.Format("Tobii Eye Tracking Core SW End-User License Agreement{0}.rtf", 
                 eulaLanguageTag);
-            var eula = Path.Combine(assemblyLocation, documentName.ToString());
+            var eula = Path.Combine(assemblyLocation, documentName);
 
             if (!File.Exists(eula))
                 return false;
@@ -183,7 +183,7 @@ namespace Frontend.Services
 
                 // Quit touches the window, so it is marshalled to the UI thread. It runs whether
                 // the signal succeeded or failed.
-                Execute.OnUIThreadAsync((Action)(Quit));
+                Execute.OnUIThreadAsync(Quit);
             });
         }
 

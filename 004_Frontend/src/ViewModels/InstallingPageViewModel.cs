@@ -124,7 +124,7 @@ namespace Frontend.ViewModels
             // receives progress, plan or done messages.
             _events.Subscribe(this);
 
-            Deactivated += (s1, e1) =>
+            Deactivated += (sender, e) =>
             {
                 _events.Unsubscribe(this);
             };
@@ -132,7 +132,7 @@ namespace Frontend.ViewModels
 
         /// <summary>
         /// Based on which action is present in the orchestrator the type of installation is determined.
-        /// Then the launcAction is published.
+        /// Then the launch action is published.
         /// </summary>
         public void StartInstallation()
         {

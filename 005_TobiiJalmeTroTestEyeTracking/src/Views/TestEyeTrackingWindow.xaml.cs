@@ -116,9 +116,8 @@ namespace Tobii.JalmeTro.TestEyeTracking.Views
 
         void SystemEvents_SessionSwitch(object sender, Microsoft.Win32.SessionSwitchEventArgs e)
         {
-            var reason = e.Reason;
             // Only a session lock reacts. Unlock, logon and other switches are ignored.
-            if (reason != Microsoft.Win32.SessionSwitchReason.SessionLock)
+            if (e.Reason != Microsoft.Win32.SessionSwitchReason.SessionLock)
             {
                 return;
             }
